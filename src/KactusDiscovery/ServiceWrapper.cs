@@ -1,0 +1,21 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a WCF session to the app server: valueA is its host name and valueB its TCP port.
+    /// The binding's timeouts stay at WCF's defaults.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            // NetTcp, because the contract needs a session that the server can drop.
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KBpGaaboWCF"));
+            Channel = factory.CreateChannel();
+        }
+    }
+}
