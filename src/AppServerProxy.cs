@@ -64,12 +64,9 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException te)
             {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                tgm = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (tgm == null)
-                    return System.DBNull.Value;
-                else
-                    return tgm;
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -114,8 +111,8 @@ namespace AppServerBridge
             try
             {
                 tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                // Params is cleared for the caller, and the updated gm is not copied back.
-                Params = "";
+                // The parameters come back with the values that the server wrote into gm.
+                Params = gm;
                 return tgm;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -127,7 +124,7 @@ namespace AppServerBridge
 
                 InicializaServer();
                 tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                Params = "";
+                Params = gm;
                 return tgm;
             }
             catch (System.TimeoutException te)
@@ -135,7 +132,7 @@ namespace AppServerBridge
 
                 InicializaServer();
                 tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                Params = "";
+                Params = gm;
                 return tgm;
             }
             catch (Exception e)
@@ -176,8 +173,8 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException te)
             {
-                // Timeouts are not retried here, unlike in AS_ApplyUpdates and AS_GetRecords. The
-                // client only gets the inactivity message.
+                // Timeouts are not retried here, unlike in AS_GetRecords. The client only gets the
+                // inactivity message.
                 throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception e)
@@ -320,13 +317,15 @@ namespace AppServerBridge
         }
 
         /// <summary>
-        /// Stores the two values for reconnects and replaces the channel. The old channel is not
-        /// closed here.
+        /// Stores the two values for reconnects and replaces the channel. The old channel is
+        /// aborted, since a lost session can't be closed.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerContract> wrapper = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerContract>(valueA, valueB);
             com = wrapper.Channel;
         }
@@ -555,8 +554,7 @@ namespace AppServerBridge
             int tmI;
             try
             {
-                // Both the first call and the retry cast pDataIN, so a value that is not an array
-                // fails with InvalidCastException and is never retried.
+                // A value that is not an array fails the cast with InvalidCastException.
                 arDataIN = (object[])pDataIN;
                 tmI = com.EjecutarSQL(arDataIN, out arDataOUT, out pStError);
                 pDataOUT = (object)arDataOUT;
@@ -568,25 +566,15 @@ namespace AppServerBridge
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                // The retry may repeat SQL that the server already ran if the reply was lost after
-                // it executed.
+                // The session is rebuilt, but the SQL is not sent again: the server may already
+                // have run it when the reply was lost.
                 InicializaServer();
-                object[] pDataIN2;
-                object[] pDataOUT2;
-                pDataIN2 = (object[])pDataIN;
-                int liRes = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-                pDataOUT = (object)pDataOUT2;
-                return liRes;
+                throw new COMException(ce.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                object[] pDataIN2;
-                object[] pDataOUT2;
-                pDataIN2 = (object[])pDataIN;
-                int liRes = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-                pDataOUT = (object)pDataOUT2;
-                return liRes;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -45,11 +45,14 @@ namespace AppServerBridge.Tests
             return connected;
         }
 
-        // What the stand-in wrote on its console during the call.
-        static string Printed(Action call)
+        // What the stand-in wrote on its console during the call. The reply is lost, if asked,
+        // once the stand-in has written its first line.
+        string Printed(Action call, bool replyLost = false)
         {
             TextWriter console = Console.Out;
-            StringWriter printed = new StringWriter();
+            ServerLog printed = new ServerLog();
+            if (replyLost)
+                printed.Lost = () => { host.Abort(); host = AppServer.AppServer.Start(port, "admin", "secreto"); };
             Console.SetOut(printed);
             try
             {
@@ -60,6 +63,20 @@ namespace AppServerBridge.Tests
                 Console.SetOut(console);
             }
             return printed.ToString();
+        }
+
+        class ServerLog : StringWriter
+        {
+            public Action Lost;
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                Action lost = Lost;
+                Lost = null;
+                if (lost != null)
+                    lost();
+            }
         }
 
         object GetRecords(AppServerProxy caller, string provider, string command, ref object param)
@@ -91,7 +108,7 @@ namespace AppServerBridge.Tests
         {
             object param = 5;
             Assert.Equal("select|1:5|0:", GetRecords(proxy, "clientes", "select", ref param));
-            Assert.Equal("", param);
+            Assert.Equal(new object[] { 5 }, param);
         }
 
         [Fact]
@@ -205,7 +222,7 @@ namespace AppServerBridge.Tests
         {
             object param = DBNull.Value;
             Assert.Equal("|1:|0:", GetRecords(proxy, "clientes", null, ref param));
-            Assert.Equal("", param);
+            Assert.Equal(new object[] { "" }, param);
             Assert.Equal("clientes|1:", proxy.AS_DataRequest("clientes", DBNull.Value));
             object dataOut;
             Assert.Equal(1, proxy.Generic(DBNull.Value, out dataOut));
@@ -214,9 +231,8 @@ namespace AppServerBridge.Tests
         }
 
         [Fact]
-        public void LostSessionIsRebuiltWhereTheCallRetries()
+        public void LostSessionIsRebuiltAndOnlyReadsAreSentAgain()
         {
-            AppServerProxy forSQL = Connect();
             AppServerProxy forGeneric = Connect();
             host.Abort();
             host = AppServer.AppServer.Start(port, "admin", "secreto");
@@ -225,8 +241,18 @@ namespace AppServerBridge.Tests
             Assert.Equal("select|1:x|0:", GetRecords(proxy, "clientes", "select", ref param));
             object dataOut;
             string error;
-            Assert.Equal(1, forSQL.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => forGeneric.Generic(new object[] { "a" }, out dataOut)).Message);
+
+            // A write whose reply is lost has already run on the server, so it is not sent again.
+            string printed = Printed(() => Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "insert into t" }, out dataOut, out error)), true);
+            Assert.Single(printed.Split('\n'), line => line.StartsWith("EjecutarSQL insert into t"));
+            int errorCount;
+            Printed(() => Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("remesas", "fila", 0, out errorCount, ref ownerData)), true);
+            int recsOut;
+            object none = new object[0];
+            proxy.AS_GetRecords("remesas", -1, out recsOut, 0, "", ref none, ref ownerData);
+            Assert.Equal(1, recsOut);
+            Assert.Equal(1, proxy.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         }
     }
 }

@@ -63,6 +63,7 @@ namespace AppServer
             Check(ProviderName);
             lock (Kept)
                 Rows(ProviderName).Add(Delta);
+            Console.WriteLine("AS_ApplyUpdates " + ProviderName + " " + Delta);
             ErrorCount = 0;
             return null;
         }
@@ -161,6 +162,7 @@ namespace AppServer
             Check();
             if (string.IsNullOrEmpty(pDataIN[0] as string))
                 throw new FaultException("Falta el texto SQL");
+            Console.WriteLine("EjecutarSQL " + pDataIN[0]);
             pDataOUT = pDataIN;
             pStError = "";
             return pDataIN.Length;
