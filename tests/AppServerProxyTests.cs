@@ -45,6 +45,13 @@ namespace AppServerBridge.Tests
             return connected;
         }
 
+        // Drops every session, as a server restart does.
+        void Restart()
+        {
+            host.Abort();
+            host = AppServer.AppServer.Start(port, "admin", "secreto");
+        }
+
         // What the stand-in wrote on its console during the call. The reply is lost, if asked,
         // once the stand-in has written its first line.
         string Printed(Action call, bool replyLost = false)
@@ -52,7 +59,7 @@ namespace AppServerBridge.Tests
             TextWriter console = Console.Out;
             ServerLog printed = new ServerLog();
             if (replyLost)
-                printed.Lost = () => { host.Abort(); host = AppServer.AppServer.Start(port, "admin", "secreto"); };
+                printed.Lost = Restart;
             Console.SetOut(printed);
             try
             {
@@ -234,8 +241,7 @@ namespace AppServerBridge.Tests
         public void LostSessionIsRebuiltAndOnlyReadsAreSentAgain()
         {
             AppServerProxy forGeneric = Connect();
-            host.Abort();
-            host = AppServer.AppServer.Start(port, "admin", "secreto");
+            Restart();
 
             object param = "x";
             Assert.Equal("select|1:x|0:", GetRecords(proxy, "clientes", "select", ref param));
