@@ -35,15 +35,15 @@ namespace AppServerBridge
         public object AS_ApplyUpdates(string ProviderName, object Delta, [MarshalAs(UnmanagedType.I4)] int MaxErrors,
                                                    out int ErrorCount, ref object OwnerData)
         {
-            object tgm;
+            object reply;
             try
             {
                 // MIDAS clients expect a variant, so a null reply goes back as DBNull instead.
-                tgm = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (tgm == null)
+                reply = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (reply == null)
                     return System.DBNull.Value;
                 else
-                    return tgm;
+                    return reply;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -56,11 +56,11 @@ namespace AppServerBridge
                 // The retry runs outside the try, so a second failure reaches the client as the
                 // raw WCF exception and not as a COMException.
                 InicializaServer();
-                tgm = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (tgm == null)
+                reply = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (reply == null)
                     return System.DBNull.Value;
                 else
-                    return tgm;
+                    return reply;
             }
             catch (System.TimeoutException te)
             {
@@ -93,27 +93,27 @@ namespace AppServerBridge
                 Params = "";
             }
 
-            object[] gm;
+            object[] arParams;
             // The contract needs object[]. A scalar parameter is wrapped, so "" becomes new
             // object[] { "" }.
             if (Params is object[] && !(Params is System.DBNull))
             {
-                gm = (object[])Params;
+                arParams = (object[])Params;
             }
             else
             {
-                gm = new object[1];
-                gm[0] = Params;
+                arParams = new object[1];
+                arParams[0] = Params;
             }
 
-            object tgm;
+            object reply;
 
             try
             {
-                tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                // The parameters come back with the values that the server wrote into gm.
-                Params = gm;
-                return tgm;
+                reply = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
+                // The parameters come back with the values that the server wrote into arParams.
+                Params = arParams;
+                return reply;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -123,17 +123,17 @@ namespace AppServerBridge
             {
 
                 InicializaServer();
-                tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                Params = gm;
-                return tgm;
+                reply = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
+                Params = arParams;
+                return reply;
             }
             catch (System.TimeoutException te)
             {
 
                 InicializaServer();
-                tgm = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref gm, ref OwnerData);
-                Params = gm;
-                return tgm;
+                reply = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
+                Params = arParams;
+                return reply;
             }
             catch (Exception e)
             {
@@ -146,21 +146,21 @@ namespace AppServerBridge
         public object AS_DataRequest(string ProviderName, object Data)
         {
 
-            object[] gm;
+            object[] arData;
 
             // Anything that is not DBNull must already be an object[], or the cast throws
             // InvalidCastException before the try.
             if (!(Data is System.DBNull))
-                gm = (object[])Data;
+                arData = (object[])Data;
             else
             {
-                gm = new object[1];
-                gm[0] = "";
+                arData = new object[1];
+                arData[0] = "";
             }
 
             try
             {
-                return com.AS_DataRequest(ProviderName, gm);
+                return com.AS_DataRequest(ProviderName, arData);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -169,7 +169,7 @@ namespace AppServerBridge
             catch (System.ServiceModel.CommunicationException ce)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, gm);
+                return com.AS_DataRequest(ProviderName, arData);
             }
             catch (System.TimeoutException te)
             {
@@ -353,11 +353,11 @@ namespace AppServerBridge
                 // The input is saved before the cast, so even a failed login sets what
                 // InicializaServer will replay.
                 g_data_in = p_data_in;
-                object[] tm = (object[])p_data_in;
-                object[] tm2 ;
-                int tmI = com.ProgramLogin(tm, out tm2, out p_txtError);
-                p_data_out = (object)tm2;
-                return tmI;
+                object[] arDataIN = (object[])p_data_in;
+                object[] arDataOUT;
+                int liRes = com.ProgramLogin(arDataIN, out arDataOUT, out p_txtError);
+                p_data_out = (object)arDataOUT;
+                return liRes;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -551,14 +551,14 @@ namespace AppServerBridge
         {
             object[] arDataIN;
             object[] arDataOUT;
-            int tmI;
+            int liRes;
             try
             {
                 // A value that is not an array fails the cast with InvalidCastException.
                 arDataIN = (object[])pDataIN;
-                tmI = com.EjecutarSQL(arDataIN, out arDataOUT, out pStError);
+                liRes = com.EjecutarSQL(arDataIN, out arDataOUT, out pStError);
                 pDataOUT = (object)arDataOUT;
-                return tmI;
+                return liRes;
             }
             catch (System.ServiceModel.FaultException fe)
             {
