@@ -96,7 +96,7 @@ namespace AppServerBridge
             object[] arParams;
             // The contract needs object[]. A scalar parameter is wrapped, so "" becomes new
             // object[] { "" }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arParams = (object[])Params;
             }
@@ -356,7 +356,7 @@ namespace AppServerBridge
                 object[] arDataIN = (object[])p_data_in;
                 object[] arDataOUT;
                 int liRes = com.ProgramLogin(arDataIN, out arDataOUT, out p_txtError);
-                p_data_out = (object)arDataOUT;
+                p_data_out = arDataOUT;
                 return liRes;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -398,7 +398,7 @@ namespace AppServerBridge
             {
                 object[] myObj;
                 int liRes = com.Generic(pDataINCast, out myObj);
-                pDataOUT = (object)myObj;
+                pDataOUT = myObj;
                 return liRes;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -476,7 +476,7 @@ namespace AppServerBridge
                 object[] arPrograma = (object[])pArrPrograma;
                 object[] arDataOUT;
                 com.BuscarPathProgramaArreglo(arPrograma, pStParams, pStTipUsua, pStCodUsua, out arDataOUT);
-                pDataOUT = (object)arDataOUT;
+                pDataOUT = arDataOUT;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -500,9 +500,7 @@ namespace AppServerBridge
             try
             {
                 object[] arDataIN = (object[])pDataIN;
-                int liRes = 0;
-                liRes = com.GenerarRMT(arDataIN);
-                return liRes;
+                return com.GenerarRMT(arDataIN);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -557,7 +555,7 @@ namespace AppServerBridge
                 // A value that is not an array fails the cast with InvalidCastException.
                 arDataIN = (object[])pDataIN;
                 liRes = com.EjecutarSQL(arDataIN, out arDataOUT, out pStError);
-                pDataOUT = (object)arDataOUT;
+                pDataOUT = arDataOUT;
                 return liRes;
             }
             catch (System.ServiceModel.FaultException fe)
